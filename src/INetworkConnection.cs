@@ -1,0 +1,9 @@
+namespace Wigetta {
+	/// <summary>
+	/// Platform check run before any network action.
+	/// </summary>
+	public interface INetworkConnection
+	{
+		bool IsConnected();
+	}
+}

@@ -1,0 +1,10 @@
+namespace Wigetta
+{
+    /// <summary>
+    /// Platform service that launches the Wikitude AR experience.
+    /// </summary>
+    public interface IWikitude
+    {
+        void OpenWikitude();
+    }
+}
