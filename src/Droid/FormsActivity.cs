@@ -1,9 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Wigetta.Droid;
@@ -16,7 +13,7 @@ namespace Wigetta.Droid
     /// Portrait-only, and rotation and resize are handled in place, so the Forms app is not
     /// recreated when the screen turns.
     /// </summary>
-    [Activity(Label = "", MainLauncher = false, ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize)]
+    [Activity(Label = "", MainLauncher = true, ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize)]
     public class FormsActivity : FormsApplicationActivity
     {
         protected override void OnCreate(Bundle bundle)
