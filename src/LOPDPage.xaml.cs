@@ -16,7 +16,7 @@ namespace Wigetta
 		}
 
 		/// <summary>
-		/// Pops a modal page, while TheBookPage pushes this page with PushAsync.
+		/// Closes this page, which TheBookPage shows modally.
 		/// </summary>
 		async void btnBack_Clicked(object sender, EventArgs e)
 		{

@@ -103,7 +103,7 @@ namespace Wigetta
 				var network = DependencyService.Get<INetworkConnection>();
 				if (network.IsConnected()) {
 					this._urlLopd = "http://forms.example/ALopd.aspx?idform=YOUR_FORM_ID&idEmpr=YOUR_COMPANY_ID&vOri=http://www.editorial.example/registro_express_multipais.php?id=305&tam=0x2&id=" + Application.Current.Properties["lopdToken"];
-					await this.Navigation.PushAsync(new LOPDPage(this._urlLopd));
+					await this.Navigation.PushModalAsync(new LOPDPage(this._urlLopd));
 				}else {
 					await DisplayAlert(string.Empty, "No hay conexión a internet. Comprueba tu acceso a datos.", "OK");
 				}

@@ -9,6 +9,8 @@ using Xamarin.Auth;
 using Xamarin.Forms;
 using Wigetta.Droid;
 
+[assembly: Dependency(typeof(LoginFacebookDependency))]
+
 namespace Wigetta.Droid
 {
     [Activity(Label = "LoginFacebookActivity")]
@@ -94,7 +96,7 @@ namespace Wigetta.Droid
            bool rpta = false;
 
             // User-supplied values are escaped; the app code and the d flag are fixed.
-            string uri = "https://www.registro-libros.example/webservice/ws_registro_multipais.php?&email=" + Uri.EscapeDataString(email) + "&lopd=" + Uri.EscapeDataString(lopd) + "&fbid=" + Uri.EscapeDataString(id) + "&app=" + app + "&d=1";
+            string uri = "https://www.registro-libros.example/webservice/ws_registro_multipais.php?&email=" + Uri.EscapeDataString(email) + "&lopd=" + Uri.EscapeDataString(lopd) + "&fbid=" + Uri.EscapeDataString(id) + "&app=" + app + "&pais=" + Uri.EscapeDataString(pais) + "&d=1";
 
             var request = WebRequest.Create(uri);
             request.ContentType = "application/json";

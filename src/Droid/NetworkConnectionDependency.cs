@@ -2,6 +2,8 @@ using Android.Net;
 using Android.App;
 using Android.Content;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Wigetta.Droid.NetworkConnectionDependency))]
+
 namespace Wigetta.Droid
 {
     public class NetworkConnectionDependency : INetworkConnection

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Android.App;
 using Stubs;
 using Wigetta;
@@ -70,5 +72,57 @@ public class AppTests
         Run("tap btnTheBook", "back");
         Assert.IsType<IndexPage>(Program.CurrentPage);
         Assert.Same(activity, Phone.Top);
+    }
+
+    static IDictionary<string, object> Properties => Xamarin.Forms.Application.Current.Properties;
+
+    [Fact]
+    public void SignUpChecksCountryThenPrivacyBeforeAnythingElse()
+    {
+        var activity = Phone.Top;
+        Assert.Contains("alert: Atención | Seleccina el país de donde eres.", Run("tap btnTheBook", "tap btnFacebook"));
+        Assert.Contains("alert: Atención | Debes aceptar formar parte", Run("pick ddlPais Chile", "tap btnFacebook"));
+        Assert.Same(activity, Phone.Top);
+        Assert.False(Properties.ContainsKey("pais"));
+    }
+
+    [Fact]
+    public void SignUpRegistersTheFacebookAccountAndSavesIt()
+    {
+        Environment.SetEnvironmentVariable("STANDIN_FACEBOOK_USER", "42;Ana Pérez;ana@example.com");
+        var activity = Phone.Top;
+        Run("tap btnTheBook", "pick ddlPais España", "toggle chkPrivacy", "tap btnFacebook");
+
+        var sent = RegistrationService.Registrations["ana@example.com"];
+        Assert.Equal(new[] { Properties["lopdToken"], "42", "305", "108" }, new[] { sent["lopd"], sent["fbid"], sent["app"], sent["pais"] });
+        Assert.Equal(new object[] { "108", "42", "Ana Pérez", "ana@example.com" }, new[] { Properties["pais"], Properties["id"], Properties["name"], Properties["email"] });
+        Assert.IsType<FormsActivity>(Phone.Top);
+        Assert.NotSame(activity, Phone.Top);
+
+        Program.Launch();
+        string screen = Run("tap btnTheBook");
+        Assert.Contains("lblFacebook: Ya estás registrado", screen);
+        Assert.DoesNotContain("btnFacebook", screen);
+    }
+
+    [Fact]
+    public void CancelledSignInSavesNoProfile()
+    {
+        Run("tap btnTheBook", "pick ddlPais Perú", "toggle chkPrivacy", "tap btnFacebook");
+        Assert.IsType<FormsActivity>(Phone.Top);
+        Assert.False(Properties.ContainsKey("id"));
+        Assert.Contains("btnFacebook", Run("tap btnTheBook"));
+    }
+
+    [Fact]
+    public void PrivacyLinkOpensPolicyFormWithTokenAndBackButtonCloses()
+    {
+        Run("tap btnTheBook", "tap lblPrivacidad");
+        var page = Assert.IsType<LOPDPage>(Program.CurrentPage);
+        string url = ((UrlWebViewSource)page.FindByName<WebView>("webLopd").Source).Url;
+        var match = Regex.Match(url, @"^http://forms\.example/ALopd\.aspx\?.*&id=(\d{17}_\d{11})$");
+        Assert.Equal(Properties["lopdToken"], match.Groups[1].Value);
+        Run("tap btnBack");
+        Assert.IsType<TheBookPage>(Program.CurrentPage);
     }
 }
