@@ -6,6 +6,9 @@ using System;
 using Wikitude.Architect;
 using Wigetta.Droid;
 using Android.Content;
+using Xamarin.Forms;
+
+[assembly: Dependency(typeof(WikitudeDependency))]
 
 namespace Wigetta.Droid
 {
@@ -150,6 +153,18 @@ namespace Wigetta.Droid
             StartActivity(typeof(FormsActivity));
 
             return false;
+        }
+    }
+
+    /// <summary>
+    /// Android side of IWikitude, letting shared Forms code open the AR screen.
+    /// </summary>
+    public class WikitudeDependency : IWikitude
+    {
+        public void OpenWikitude()
+        {
+            // Uses the Forms context because this class has no activity of its own.
+            Forms.Context.StartActivity(typeof(WikitudeMainActivity));
         }
     }
 }

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Android.App;
 using Stubs;
 using Wigetta;
 using Wigetta.Droid;
+using Wikitude.Architect;
 using Xamarin.Forms;
 using Xunit;
 
@@ -124,5 +126,59 @@ public class AppTests
         Assert.Equal(Properties["lopdToken"], match.Groups[1].Value);
         Run("tap btnBack");
         Assert.IsType<TheBookPage>(Program.CurrentPage);
+    }
+
+    [Fact]
+    public void ArScreenOpensFromIndexAndItsLinkReturnsToTheApp()
+    {
+        var forms = Assert.IsType<FormsActivity>(Phone.Top);
+        Run("tap btnRA");
+        Assert.IsType<WikitudePage>(forms.FormsApplication.MainPage.Navigation.NavigationStack.Last());
+        var ar = Assert.IsType<WikitudeMainActivity>(Phone.Top);
+        Assert.False(ar.ActionBar.IsShowing);
+        Assert.Contains("architectsdk://", ArchitectView.Current.World);
+        Run("back");
+        Assert.Same(ar, Phone.Top);
+        Run("url architectsdk://volver");
+        Assert.IsType<FormsActivity>(Phone.Top);
+        Assert.NotSame(forms, Phone.Top);
+        Assert.DoesNotContain(ar, Phone.Stack);
+    }
+
+    [Fact]
+    public void DeviceWithoutArFeaturesGetsTheErrorScreen()
+    {
+        Environment.SetEnvironmentVariable("STANDIN_AR_FEATURES", "1");
+        Run("tap btnRA");
+        var error = Assert.IsType<ErrorActivity>(Phone.Top);
+        Assert.Equal(("Error", "LayoutErrorActivity"), (error.Title, error.Layout));
+        Assert.DoesNotContain(Phone.Stack, a => a is WikitudeMainActivity);
+    }
+
+    [Fact]
+    public void IndexActivityShowsItsLayoutWithoutActionBar()
+    {
+        Run("start IndexActivity");
+        var index = Assert.IsType<IndexActivity>(Phone.Top);
+        Assert.Equal("LayoutIndexActivity", index.Layout);
+        Assert.False(index.ActionBar.IsShowing);
+    }
+
+    [Fact]
+    public void AppPageCallsBuildNewNavigationStacks()
+    {
+        foreach (var (make, root) in new (Func<Page>, Type)[] {
+            (App.GetFacebookPage, typeof(TheBookPage)), (App.GetIndexPage, typeof(IndexPage)), (App.GetIndexPageWithCameraError, typeof(IndexPage)) })
+        {
+            var page = Assert.IsType<NavigationPage>(make());
+            Assert.IsType(root, page.CurrentPage);
+            Assert.NotSame(page, make());
+        }
+    }
+
+    [Fact]
+    public void ArTutorialPageShowsItsXamlContent()
+    {
+        Assert.Contains("cámara", Assert.IsType<Label>(new ARTutorialPage().Content).Text);
     }
 }
