@@ -9,7 +9,7 @@ using Android.Views;
 
 namespace Wikitude.Architect
 {
-    public enum CameraPosition { Back, Front }
+    public enum CameraPosition { Back }
 
     public class StartupConfiguration
     {

@@ -17,11 +17,9 @@ namespace Xamarin.Auth
     {
         public Account(string username, IDictionary<string, string> properties)
         {
-            Username = username;
             Properties = new Dictionary<string, string>(properties);
         }
 
-        public string Username { get; }
         public Dictionary<string, string> Properties { get; }
     }
 

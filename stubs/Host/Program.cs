@@ -65,7 +65,7 @@ public static class Program
                     toggle.IsToggled = !toggle.IsToggled;
                     break;
                 case "back":
-                    Phone.Top.OnBackPressed();
+                    Phone.Top?.OnBackPressed();
                     break;
                 case "url":
                     (ArchitectView.Current ?? throw new ArgumentException("no AR world on screen")).OpenUrl(words[1]);
@@ -79,8 +79,8 @@ public static class Program
         });
     }
 
-    static T Find<T>(string name) where T : Element =>
-        CurrentPage?.FindByName<T>(name) ?? throw new ArgumentException("nothing named " + name + " on screen");
+    static T Find<T>(string name) where T : VisualElement =>
+        CurrentPage?.FindByName<T>(name) is T found && found.IsVisible ? found : throw new ArgumentException("nothing named " + name + " on screen");
 
     /// <summary>The page on top of the Forms activity on top: a modal page, else the navigation stack's.</summary>
     public static Page CurrentPage

@@ -56,10 +56,10 @@ public class AppTests
     }
 
     [Fact]
-    public void BookPageShowsOnlyTheNoticeToRegisteredUser()
+    public async System.Threading.Tasks.Task BookPageShowsOnlyTheNoticeToRegisteredUser()
     {
         Xamarin.Forms.Application.Current.Properties["id"] = "7";
-        Xamarin.Forms.Application.Current.SavePropertiesAsync().Wait();
+        await Xamarin.Forms.Application.Current.SavePropertiesAsync();
         Program.Launch();
         string screen = Run("tap btnTheBook");
         Assert.Contains("lblFacebook: Ya estás registrado", screen);
