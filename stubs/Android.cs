@@ -116,15 +116,15 @@ namespace Android.App
 
         internal static void Finish(Activity activity)
         {
-            int index = Stack.IndexOf(activity);
-            if (index < 0)
+            if (!Stack.Contains(activity))
                 return;
-            if (activity == Top)
+            bool wasTop = activity == Top;
+            if (wasTop)
                 activity.OnPause();
             activity.OnStop();
             activity.OnDestroy();
-            Stack.RemoveAt(index);
-            if (index == Stack.Count)
+            Stack.Remove(activity);
+            if (wasTop)
                 Top?.OnResume();
         }
 

@@ -15,10 +15,7 @@ namespace Xamarin.Auth
 {
     public class Account
     {
-        public Account(string username, IDictionary<string, string> properties)
-        {
-            Properties = new Dictionary<string, string>(properties);
-        }
+        public Account(IDictionary<string, string> properties) => Properties = new Dictionary<string, string>(properties);
 
         public Dictionary<string, string> Properties { get; }
     }
@@ -57,7 +54,7 @@ namespace Xamarin.Auth
                 {
                     string token = Guid.NewGuid().ToString("N");
                     Profiles[token] = new JObject { ["id"] = user[0], ["name"] = user[1], ["email"] = user[2] };
-                    account = new Account(user[1], new Dictionary<string, string> { ["access_token"] = token });
+                    account = new Account(new Dictionary<string, string> { ["access_token"] = token });
                 }
                 Authenticator.Completed?.Invoke(Authenticator, new AuthenticatorCompletedEventArgs(account));
                 Finish();
