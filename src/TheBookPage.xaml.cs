@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace Wigetta
@@ -55,13 +54,8 @@ namespace Wigetta
 				
 			btnBack.Clicked += async (sender, e) =>
 			{
-				// Selects the page just below the top of the stack; the stack needs at least two
-				// pages, or Last throws.
-				Page paginaAux = Navigation.NavigationStack.Last(pagina => (int)Navigation.NavigationStack.IndexOf(pagina) == (int)(Navigation.NavigationStack.IndexOf(Navigation.NavigationStack.Last()) - 1));
-				// Goes back by pushing that page again and then removing this one, rather than
-				// popping.
-				await Navigation.PushAsync(paginaAux);
-				Navigation.RemovePage(this);
+				// Goes back to the page just below by popping this one.
+				await Navigation.PopAsync();
 			};
 
 			btnFacebook.Clicked += (object sender, EventArgs e) => {

@@ -3,11 +3,13 @@
 // phone; layouts and views come from the app's Resources/layout files; the network state from
 // this machine's interfaces.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Reflection;
+using System.Threading;
 using System.Xml.Linq;
 using Android.Content;
 using Android.Content.PM;
@@ -75,28 +77,47 @@ namespace Android.App
     }
 
     /// <summary>
-    /// The activity manager: starts and finishes are queued and run once the current callback
-    /// (a launch or a user's action, through Run) returns.
+    /// The activity manager and the main thread's looper: starts, finishes and the main thread's
+    /// awaits are queued and run once the current callback (a launch or a user's action, through
+    /// Run) returns; Run returns when the queue is empty and the async handlers it started are done.
     /// </summary>
     public static class Phone
     {
-        static readonly Queue<Action> pending = new Queue<Action>();
+        static readonly BlockingCollection<Action> pending = new BlockingCollection<Action>();
+        static int operations;
         public static readonly List<Activity> Stack = new List<Activity>();
         public static Activity Top => Stack.LastOrDefault();
 
-        internal static void Post(Action action) => pending.Enqueue(action);
+        internal static void Post(Action action) => pending.Add(action);
 
         public static void Run(Action callback)
         {
-            callback();
-            while (pending.Count > 0)
-                pending.Dequeue()();
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new Looper());
+            try
+            {
+                callback();
+                while (pending.Count > 0 || Volatile.Read(ref operations) > 0)
+                    pending.Take()();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        class Looper : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => Phone.Post(() => d(state));
+            public override void OperationStarted() => Interlocked.Increment(ref operations);
+            public override void OperationCompleted() => Phone.Post(() => Interlocked.Decrement(ref operations));
         }
 
         public static void Launch(Assembly app)
         {
             Stack.Clear();
-            pending.Clear();
+            while (pending.TryTake(out _)) { }
+            operations = 0;
             Run(() => Start(app.GetTypes().Single(t => Attribute(t)?.MainLauncher == true)));
         }
 

@@ -16,6 +16,7 @@ namespace Stubs
     public static class RegistrationService
     {
         static HttpListener listener;
+        static int port;
 
         /// <summary>What each registration sent, by email.</summary>
         public static readonly ConcurrentDictionary<string, NameValueCollection> Registrations = new ConcurrentDictionary<string, NameValueCollection>();
@@ -26,13 +27,20 @@ namespace Stubs
                 return;
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            listener = new HttpListener();
+            var current = listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
-            WebRequest.RegisterPrefix("https://www.registro-libros.example/", new Forward { Port = port });
-            Task.Run(async () => { while (true) Answer(await listener.GetContextAsync()); });
+            WebRequest.RegisterPrefix("https://www.registro-libros.example/", new Forward());
+            Task.Run(async () => { while (true) Answer(await current.GetContextAsync()); });
+        }
+
+        /// <summary>Takes the service down: it is unreachable until the next Start.</summary>
+        public static void Stop()
+        {
+            listener?.Close();
+            listener = null;
         }
 
         static void Answer(HttpListenerContext context)
@@ -61,8 +69,7 @@ namespace Stubs
 
         class Forward : IWebRequestCreate
         {
-            public int Port;
-            public WebRequest Create(Uri uri) => WebRequest.CreateHttp("http://127.0.0.1:" + Port + uri.PathAndQuery);
+            public WebRequest Create(Uri uri) => WebRequest.CreateHttp("http://127.0.0.1:" + port + uri.PathAndQuery);
         }
     }
 }

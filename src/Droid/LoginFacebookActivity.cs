@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Net;
 using System.IO;
+using System.Threading.Tasks;
 using Xamarin.Auth;
 using Xamarin.Forms;
 using Wigetta.Droid;
@@ -62,8 +63,8 @@ namespace Wigetta.Droid
                     string lopd = Xamarin.Forms.Application.Current.Properties["lopdToken"].ToString();
                     string pais = Xamarin.Forms.Application.Current.Properties["pais"].ToString();
 
-                    // APIFB
-                    if (Registrar(email, lopd, id, "305", pais))
+                    // APIFB; Registrar blocks, so it runs off the UI thread and the handler resumes on it.
+                    if (await Task.Run(() => Registrar(email, lopd, id, "305", pais)))
                     {
                         // write preferences
                         Xamarin.Forms.Application.Current.Properties["id"] = id;
@@ -89,7 +90,7 @@ namespace Wigetta.Droid
 
         /// <summary>
         /// Returns true only for an HTTP 200 with a non-blank body; the body's content is not
-        /// inspected.
+        /// inspected. Any other status, or no answer, gives false.
         /// </summary>
         private static bool Registrar(string email, string lopd, string id, string app, string pais)
         {
@@ -102,21 +103,29 @@ namespace Wigetta.Droid
             request.ContentType = "application/json";
             request.Method = "GET";
             // The call is synchronous, so it blocks the calling thread until the server answers.
-            using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
+            try
             {
-                if (response.StatusCode != HttpStatusCode.OK)
-                    rpta = false;
-                else
+                using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
                 {
-                    using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                    if (response.StatusCode != HttpStatusCode.OK)
+                        rpta = false;
+                    else
                     {
-                        string content = reader.ReadToEnd();
-                        if (string.IsNullOrWhiteSpace(content))
-                            rpta = false;
-                        else
-                            rpta = true;
+                        using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                        {
+                            string content = reader.ReadToEnd();
+                            if (string.IsNullOrWhiteSpace(content))
+                                rpta = false;
+                            else
+                                rpta = true;
+                        }
                     }
                 }
+            }
+            catch (WebException)
+            {
+                // A non-success status or an unreachable server fails the registration.
+                rpta = false;
             }
 
             return rpta;

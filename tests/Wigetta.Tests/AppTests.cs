@@ -68,12 +68,17 @@ public class AppTests
     }
 
     [Fact]
-    public void BackKeyReturnsFromBookPageToIndexPage()
+    public void BackKeyAndBackButtonReturnFromBookPageToIndexPage()
     {
         var activity = Phone.Top;
         Run("tap btnTheBook", "back");
         Assert.IsType<IndexPage>(Program.CurrentPage);
         Assert.Same(activity, Phone.Top);
+
+        Run("tap btnTheBook");
+        Program.CurrentPage.FindByName<Button>("btnBack").SendClicked();
+        var index = Assert.IsType<IndexPage>(Program.CurrentPage);
+        Assert.Equal(new Page[] { index }, index.Navigation.NavigationStack);
     }
 
     static IDictionary<string, object> Properties => Xamarin.Forms.Application.Current.Properties;
@@ -108,12 +113,18 @@ public class AppTests
     }
 
     [Fact]
-    public void CancelledSignInSavesNoProfile()
+    public void CancelledOrUnregisteredSignInSavesNoProfile()
     {
         Run("tap btnTheBook", "pick ddlPais Perú", "toggle chkPrivacy", "tap btnFacebook");
         Assert.IsType<FormsActivity>(Phone.Top);
         Assert.False(Properties.ContainsKey("id"));
         Assert.Contains("btnFacebook", Run("tap btnTheBook"));
+
+        Environment.SetEnvironmentVariable("STANDIN_FACEBOOK_USER", "42;Ana Pérez;ana@example.com");
+        RegistrationService.Stop();
+        Run("pick ddlPais Perú", "toggle chkPrivacy", "tap btnFacebook");
+        Assert.IsType<FormsActivity>(Phone.Top);
+        Assert.False(Properties.ContainsKey("id"));
     }
 
     [Fact]
