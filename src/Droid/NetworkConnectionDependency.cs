@@ -10,13 +10,13 @@ namespace Wigetta.Droid
     {
         public bool IsConnected()
         {
-            ConnectivityManager cm_originals = (ConnectivityManager)Application.Context.GetSystemService(Context.ConnectivityService);
+            ConnectivityManager connectivityManager = (ConnectivityManager)Application.Context.GetSystemService(Context.ConnectivityService);
 
             // Acceso a internet....
-            NetworkInfo i_activeNetworkInfo = cm_originals.ActiveNetworkInfo;
+            NetworkInfo activeNetworkInfo = connectivityManager.ActiveNetworkInfo;
 
             // No active network gives null, which counts as not connected.
-            return ((i_activeNetworkInfo != null) && (i_activeNetworkInfo.IsConnected));
+            return ((activeNetworkInfo != null) && (activeNetworkInfo.IsConnected));
         }
     }
 }
