@@ -34,7 +34,7 @@ namespace Wigetta.Droid
             base.OnCreate(bundle);
             ActionBar.Hide();
             SetContentView (Resource.Layout.LayoutWikitudeMainActivity);
-            Title = String.Empty;
+            Title = TITLE;
             this.architectView = FindViewById<ArchitectView>(Resource.Id.architectView);
 
             
